@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Serialization;
+
+namespace Vallaria.LlmProxy.Contracts;
+
+/// <summary>
+/// Serializes weekdays as three-letter names, e.g. [Monday, Friday] becomes ["Mon","Fri"]; a JSON
+/// null reads back as an empty list.
+/// </summary>
+public sealed class WeekdayListJsonConverter : JsonConverter<IReadOnlyList<DayOfWeek>>
+{
+    /// <summary>
+    /// Index must match the DayOfWeek numeric value, Sunday = 0, because ToShortName and Parse both
+    /// index by it.
+    /// </summary>
+    private static readonly string[] Short = {
+        "Sun", "Mon", "Tue", "Wed", "Thu", "Fri", "Sat"
+    };
+
+    public static string ToShortName(DayOfWeek day) => Short[(int)day];
+
+    public static DayOfWeek Parse(string value)
+    {
+        for (int i = 0; i < Short.Length; i++)
+        {
+            // Short names match case-insensitively, so "mon" and "MON" both give Monday.
+            if (string.Equals(Short[i], value, StringComparison.OrdinalIgnoreCase))
+                return (DayOfWeek)i;
+        }
+
+        // Full names such as "monday" are also accepted; the digit check rejects numeric strings
+        // like "1", which Enum.TryParse would otherwise take as Monday.
+        if (Enum.TryParse<DayOfWeek>(value, ignoreCase: true, out var dow) && Enum.IsDefined(dow) && !char.IsDigit(value[0]))
+            return dow;
+
+        throw new System.Text.Json.JsonException($"Unknown weekday '{value}'");
+    }
+
+    public override IReadOnlyList<DayOfWeek> Read(ref System.Text.Json.Utf8JsonReader reader, Type typeToConvert, System.Text.Json.JsonSerializerOptions options)
+    {
+        if (reader.TokenType == System.Text.Json.JsonTokenType.Null)
+            return Array.Empty<DayOfWeek>();
+
+        if (reader.TokenType != System.Text.Json.JsonTokenType.StartArray)
+            throw new System.Text.Json.JsonException("Expected array of weekdays");
+
+        var list = new List<DayOfWeek>();
+        // Empty or duplicate entries are kept as they appear; no sorting or de-duplication.
+        while (reader.Read() && reader.TokenType != System.Text.Json.JsonTokenType.EndArray)
+        {
+            if (reader.TokenType != System.Text.Json.JsonTokenType.String)
+                throw new System.Text.Json.JsonException("Expected weekday string");
+
+            // Token type was checked as String above, so GetString cannot return null here.
+            list.Add(Parse(reader.GetString()!));
+        }
+        return list;
+    }
+
+    public override void Write(System.Text.Json.Utf8JsonWriter writer, IReadOnlyList<DayOfWeek> value, System.Text.Json.JsonSerializerOptions options)
+    {
+        writer.WriteStartArray();
+        foreach (var day in value)
+            writer.WriteStringValue(ToShortName(day));
+        writer.WriteEndArray();
+    }
+}
+
+/// <summary>
+/// Reads "HH:mm", "H:mm" or "HH:mm:ss" but always writes "HH:mm", so seconds are dropped on a round
+/// trip.
+/// </summary>
+public sealed class HourMinuteJsonConverter : JsonConverter<TimeOnly>
+{
+    private static readonly string[] Formats = { "HH:mm", "H:mm", "HH:mm:ss" };
+
+    public override TimeOnly Read(ref System.Text.Json.Utf8JsonReader reader, Type typeToConvert, System.Text.Json.JsonSerializerOptions options)
+    {
+        var s = reader.GetString();
+        // TimeOnly cannot hold 24:00, so end of day is stored as midnight; writing it back gives
+        // "00:00", not "24:00".
+        if (s == "24:00")
+            return TimeOnly.MinValue;
+
+        if (s != null && TimeOnly.TryParseExact(s, Formats, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var t))
+            return t;
+
+        throw new System.Text.Json.JsonException($"Invalid time '{s}', expected HH:mm");
+    }
+
+    public override void Write(System.Text.Json.Utf8JsonWriter writer, TimeOnly value, System.Text.Json.JsonSerializerOptions options)
+        => writer.WriteStringValue(value.ToString("HH:mm", System.Globalization.CultureInfo.InvariantCulture));
+}
+
+/// <summary>Weekly window; <c>End == new TimeOnly(0,0)</c> means 24:00.</summary>
+public sealed record WeeklyWindow(
+    [property: JsonConverter(typeof(WeekdayListJsonConverter))] IReadOnlyList<DayOfWeek> Days,
+    [property: JsonConverter(typeof(HourMinuteJsonConverter))] TimeOnly Start,
+    [property: JsonConverter(typeof(HourMinuteJsonConverter))] TimeOnly End);
