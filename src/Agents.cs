@@ -1,3 +1,6 @@
+using System.Text.Json.Serialization;
+using Vallaria.LlmProxy.Contracts.Messages;
+
 namespace Vallaria.LlmProxy.Contracts;
 
 /// <summary>
@@ -31,6 +34,16 @@ public sealed record PoolView(
     int ConnectedAgents,
     int ActiveAgents,
     IReadOnlyList<PoolAliasCapacity> Aliases);
+
+/// <summary>
+/// Pool an agent serves, serialized as "shared" or "dedicated".
+/// </summary>
+[JsonConverter(typeof(JsonStringEnumConverter<AgentPool>))]
+public enum AgentPool
+{
+    [JsonStringEnumMemberName("shared")] Shared,
+    [JsonStringEnumMemberName("dedicated")] Dedicated,
+}
 
 /// <summary>
 /// Slots counts capacity for the hour beginning at HourStart.

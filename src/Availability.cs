@@ -8,6 +8,9 @@ public sealed record AvailabilityStatus(
     DateTimeOffset? ActiveUntil,
     DateTimeOffset? NextWindowStart);
 
+/// <summary>When an agent takes requests: always, never, or inside its weekly windows.</summary>
+public sealed record AvailabilityPolicy(PolicyMode Mode, IReadOnlyList<WeeklyWindow> Windows);
+
 /// <summary>
 /// Evaluates weekly windows expressed in a single IANA time zone against
 /// arbitrary instants. Evaluation is stateless.

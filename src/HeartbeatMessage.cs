@@ -1,3 +1,5 @@
+using Vallaria.LlmProxy.Contracts.Messages;
+
 namespace Vallaria.LlmProxy.Contracts;
 
 /// <summary>

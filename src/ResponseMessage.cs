@@ -1,4 +1,5 @@
 using System.Text.Json;
+using Vallaria.LlmProxy.Contracts.Messages;
 
 namespace Vallaria.LlmProxy.Contracts;
 

@@ -20,3 +20,6 @@ public sealed record GpuInfo(
     int? UtilPct = null,
     int? TempC = null,
     double? PowerW = null);
+
+/// <summary>A model the agent serves, by name.</summary>
+public sealed record ModelInfo(string Name);
