@@ -18,6 +18,9 @@ public sealed class WeekdayListJsonConverter : JsonConverter<IReadOnlyList<DayOf
         "Sun", "Mon", "Tue", "Wed", "Thu", "Fri", "Sat"
     };
 
+    /// <summary>Hands a JSON null to <see cref="Read"/>, which reads it as an empty list.</summary>
+    public override bool HandleNull => true;
+
     public static string ToShortName(DayOfWeek day) => Short[(int)day];
 
     public static DayOfWeek Parse(string value)
