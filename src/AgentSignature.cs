@@ -105,7 +105,16 @@ public static class AgentSignature
 	private static ECDsa? ImportPublicKey(string publicKeySpkiBase64)
 	{
 		var key = ECDsa.Create();
-		key.ImportSubjectPublicKeyInfo(Convert.FromBase64String(publicKeySpkiBase64), out _);
+		try
+		{
+			key.ImportSubjectPublicKeyInfo(Convert.FromBase64String(publicKeySpkiBase64), out _);
+		}
+		catch
+		{
+			key.Dispose();
+			throw;
+		}
+
 		// Rejects keys that are not 256-bit, so the P1363 signature length matches what
 		// SignChallenge produces.
 		if (key.KeySize != 256)
