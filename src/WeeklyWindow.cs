@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Text.Json;
 using System.Text.Json.Serialization;
 
 namespace Vallaria.LlmProxy.Contracts;
@@ -37,23 +39,23 @@ public sealed class WeekdayListJsonConverter : JsonConverter<IReadOnlyList<DayOf
         if (Enum.TryParse<DayOfWeek>(value, ignoreCase: true, out var dow) && Enum.IsDefined(dow) && !char.IsDigit(value[0]))
             return dow;
 
-        throw new System.Text.Json.JsonException($"Unknown weekday '{value}'");
+        throw new JsonException($"Unknown weekday '{value}'");
     }
 
-    public override IReadOnlyList<DayOfWeek> Read(ref System.Text.Json.Utf8JsonReader reader, Type typeToConvert, System.Text.Json.JsonSerializerOptions options)
+    public override IReadOnlyList<DayOfWeek> Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
     {
-        if (reader.TokenType == System.Text.Json.JsonTokenType.Null)
+        if (reader.TokenType == JsonTokenType.Null)
             return Array.Empty<DayOfWeek>();
 
-        if (reader.TokenType != System.Text.Json.JsonTokenType.StartArray)
-            throw new System.Text.Json.JsonException("Expected array of weekdays");
+        if (reader.TokenType != JsonTokenType.StartArray)
+            throw new JsonException("Expected array of weekdays");
 
         var list = new List<DayOfWeek>();
         // Empty or duplicate entries are kept as they appear; no sorting or de-duplication.
-        while (reader.Read() && reader.TokenType != System.Text.Json.JsonTokenType.EndArray)
+        while (reader.Read() && reader.TokenType != JsonTokenType.EndArray)
         {
-            if (reader.TokenType != System.Text.Json.JsonTokenType.String)
-                throw new System.Text.Json.JsonException("Expected weekday string");
+            if (reader.TokenType != JsonTokenType.String)
+                throw new JsonException("Expected weekday string");
 
             // Token type was checked as String above, so GetString cannot return null here.
             list.Add(Parse(reader.GetString()!));
@@ -61,7 +63,7 @@ public sealed class WeekdayListJsonConverter : JsonConverter<IReadOnlyList<DayOf
         return list;
     }
 
-    public override void Write(System.Text.Json.Utf8JsonWriter writer, IReadOnlyList<DayOfWeek> value, System.Text.Json.JsonSerializerOptions options)
+    public override void Write(Utf8JsonWriter writer, IReadOnlyList<DayOfWeek> value, JsonSerializerOptions options)
     {
         writer.WriteStartArray();
         foreach (var day in value)
@@ -78,7 +80,7 @@ public sealed class HourMinuteJsonConverter : JsonConverter<TimeOnly>
 {
     private static readonly string[] Formats = { "HH:mm", "H:mm", "HH:mm:ss" };
 
-    public override TimeOnly Read(ref System.Text.Json.Utf8JsonReader reader, Type typeToConvert, System.Text.Json.JsonSerializerOptions options)
+    public override TimeOnly Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
     {
         var s = reader.GetString();
         // TimeOnly cannot hold 24:00, so end of day is stored as midnight; writing it back gives
@@ -86,14 +88,14 @@ public sealed class HourMinuteJsonConverter : JsonConverter<TimeOnly>
         if (s == "24:00")
             return TimeOnly.MinValue;
 
-        if (s != null && TimeOnly.TryParseExact(s, Formats, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var t))
+        if (s != null && TimeOnly.TryParseExact(s, Formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var t))
             return t;
 
-        throw new System.Text.Json.JsonException($"Invalid time '{s}', expected HH:mm");
+        throw new JsonException($"Invalid time '{s}', expected HH:mm");
     }
 
-    public override void Write(System.Text.Json.Utf8JsonWriter writer, TimeOnly value, System.Text.Json.JsonSerializerOptions options)
-        => writer.WriteStringValue(value.ToString("HH:mm", System.Globalization.CultureInfo.InvariantCulture));
+    public override void Write(Utf8JsonWriter writer, TimeOnly value, JsonSerializerOptions options)
+        => writer.WriteStringValue(value.ToString("HH:mm", CultureInfo.InvariantCulture));
 }
 
 /// <summary>Weekly window; <c>End == new TimeOnly(0,0)</c> means 24:00.</summary>
