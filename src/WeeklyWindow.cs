@@ -16,21 +16,21 @@ public sealed class WeekdayListJsonConverter : JsonConverter<IReadOnlyList<DayOf
     /// Index must match the DayOfWeek numeric value, Sunday = 0, because ToShortName and Parse both
     /// index by it.
     /// </summary>
-    private static readonly string[] Short = {
+    private static readonly string[] ShortNames = {
         "Sun", "Mon", "Tue", "Wed", "Thu", "Fri", "Sat"
     };
 
     /// <summary>Hands a JSON null to <see cref="Read"/>, which reads it as an empty list.</summary>
     public override bool HandleNull => true;
 
-    public static string ToShortName(DayOfWeek day) => Short[(int)day];
+    public static string ToShortName(DayOfWeek day) => ShortNames[(int)day];
 
     public static DayOfWeek Parse(string value)
     {
-        for (int i = 0; i < Short.Length; i++)
+        for (int i = 0; i < ShortNames.Length; i++)
         {
             // Short names match case-insensitively, so "mon" and "MON" both give Monday.
-            if (string.Equals(Short[i], value, StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(ShortNames[i], value, StringComparison.OrdinalIgnoreCase))
                 return (DayOfWeek)i;
         }
 
